@@ -65,6 +65,22 @@ namespace nnconfig
         }
      }
 
+     public string multicastIP
+     {
+        get
+        {
+           return m_multicastIP;
+        }
+     }
+
+     public int multicastPort
+     {
+        get
+        {
+           return m_multicastPort;
+        }
+     }
+
      /// <summary>
      /// Refreshes an existing UID or appends a new one, resetting its heartbeat either way. Returns
      /// the slot index, or -1 when the table is full.
@@ -128,10 +144,13 @@ namespace nnconfig
               m_nodes[nIdxN].UID = m_nodes[nIdxN + 1].UID;
               m_nodes[nIdxN].ipAddress = m_nodes[nIdxN + 1].ipAddress;
               m_nodes[nIdxN].netMask = m_nodes[nIdxN + 1].netMask;
+              m_nodes[nIdxN].gateway = m_nodes[nIdxN + 1].gateway;
               m_nodes[nIdxN].s2ncIPAddress = m_nodes[nIdxN + 1].s2ncIPAddress;
               m_nodes[nIdxN].usingDHCP = m_nodes[nIdxN + 1].usingDHCP;
               m_nodes[nIdxN].usingStaticS2NC = m_nodes[nIdxN + 1].usingStaticS2NC;
               m_nodes[nIdxN].heartbeat = m_nodes[nIdxN + 1].heartbeat;
+              m_nodes[nIdxN].type = m_nodes[nIdxN + 1].type;
+              m_nodes[nIdxN].isLocked = m_nodes[nIdxN + 1].isLocked;
            }
 
            m_nodeCount--;
@@ -149,9 +168,10 @@ namespace nnconfig
            m_nodes[nIdx].heartbeat--;
            if (m_nodes[nIdx].heartbeat <= 0)
            {
-              // Removal shifts the next node into this slot while nIdx still advances, so that
-              // node skips its decrement this tick.
+              // Removal shifts the next node into this slot, so look at the slot again to count
+              // that node down this tick too.
               RemoveNode(m_nodes[nIdx].UID);
+              nIdx--;
            }
         }
      }
