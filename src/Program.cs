@@ -114,9 +114,9 @@ namespace nnconfig
 
         switch (words.Length > 0 ? words[0] : "")
         {
-           case "quit":
+           case "quit" when words.Length == 1:
               return false;
-           case "list":
+           case "list" when words.Length == 1:
               lock (nodes)
               {
                  List(nodes, output);
