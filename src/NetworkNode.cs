@@ -66,7 +66,7 @@ namespace nnconfig
         set
         {
            // write to m_ipAddress 
-           if (value.Length != 0)
+           if (value == null || value.Length != 0)
               m_ipAddress = value;      // value is implicit parameter
         }
      }
@@ -81,7 +81,7 @@ namespace nnconfig
         set
         {
            // write to m_netMask 
-           if (value.Length != 0)
+           if (value == null || value.Length != 0)
               m_netMask = value;      // value is implicit parameter
         }
      }
@@ -96,7 +96,7 @@ namespace nnconfig
         set
         {
            // write to m_gateway 
-           if (value.Length != 0)
+           if (value == null || value.Length != 0)
               m_gateway = value;      // value is implicit parameter
         }
      }
@@ -111,7 +111,7 @@ namespace nnconfig
         set
         {
            // write to m_s2ncIPAddress 
-           if (value.Length != 0)
+           if (value == null || value.Length != 0)
               m_s2ncIPAddress = value;      // value is implicit parameter
         }
      }

@@ -208,7 +208,7 @@ namespace nnconfig
         IPAddress localIP = IPAddress.Parse(m_IP);
         IPEndPoint localEP = new IPEndPoint(localIP, m_multicastPort);
 
-        Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+        using Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
         // Outgoing multicast is forced onto the interface named by ip, which must therefore be set
         // to a parseable IPv4 address first.
         sock.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, localIP.GetAddressBytes() );

@@ -42,11 +42,14 @@ public class NetworkNodesTests
       NetworkNodes nodes = new NetworkNodes();
       Program.ReadReply(nodes, "000000000000000A,10.0.0.1,255.255.255.0,10.0.0.254,1,0,0.0.0.0,1,0");
       Program.ReadReply(nodes, "000000000000000B,10.0.1.2,255.255.0.0,10.0.1.1,0,1,10.0.0.99,2,1");
+      // A node that AddNode alone put in has no mask yet, and moves down without one.
+      nodes.AddNode("000000000000000C", "10.0.2.3");
       nodes.RemoveNode("000000000000000A");
       NetworkNode node = nodes.items[0];
-      Assert.Equal(1, nodes.itemCount);
+      Assert.Equal(2, nodes.itemCount);
       Assert.Equal("10.0.1.1", node.gateway);
       Assert.Equal(2, node.type);
       Assert.True(node.isLocked);
+      Assert.Null(nodes.items[1].netMask);
    }
 }
