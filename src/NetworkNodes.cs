@@ -206,7 +206,6 @@ namespace nnconfig
         }
 
         IPAddress localIP = IPAddress.Parse(m_IP);
-        IPEndPoint localEP = new IPEndPoint(localIP, m_multicastPort);
 
         using Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
         // Outgoing multicast is forced onto the interface named by ip, which must therefore be set
