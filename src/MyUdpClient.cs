@@ -24,11 +24,10 @@ namespace nnconfig
      public void SetLocalAddress(IPAddress ip)
      {
         Socket sock = this.Client;
-        byte[] arry = ip.GetAddressBytes();
 
         // The option takes the interface address as raw bytes, so IPv4 gives four bytes; this
         // picks the interface outgoing multicast leaves from.
-        sock.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, arry);
+        sock.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, ip.GetAddressBytes());
      }
 
      public void JoinGroup(IPAddress groupIP, IPAddress myIP)
